@@ -23,6 +23,7 @@ namespace JScriptCodeDom
     public class CodeRoot : CodeBody
     {
         public CodeCommentCollection Comments = new CodeCommentCollection();
+        public int TaggedTemplateSites;
         public CodeRoot() : base(null,null) 
         {
             // The top level of a script is written without the indentation used for nested blocks.

@@ -23,6 +23,12 @@ namespace JScriptCodeDom
             : base(exp, "void")
         { }
     }
+    public class CodeDeleteExpression : CodeKeywordQuoteExpression
+    {
+        public CodeDeleteExpression(CodeExpression exp)
+            : base(exp, "delete")
+        { }
+    }
     public class CodeAwaitExpression : CodeKeywordQuoteExpression
     {
         public CodeAwaitExpression(CodeExpression exp)

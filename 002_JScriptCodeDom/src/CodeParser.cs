@@ -248,7 +248,7 @@ namespace JScriptCodeDom
                 // Inserting from the last statement backwards at one fixed index leaves the
                 // helper's statements in their original order.
                 for (int i = h.Statements.Count - 1; i >= 0; i--) {
-                    root.Statements.Insert(ins, h.Statements[i]);
+                    root.Statements.Insert(ins, (CodeStatement)h.Statements[i]);
                 }
             }
             AdjustOperatorPriority(root);
@@ -625,7 +625,7 @@ namespace JScriptCodeDom
         {
             for (int i = 0; i < source.Count; i++)
             {
-                target.Add(source[i]);
+                target.Add((CodeExpression)source[i]);
             }
         }
 

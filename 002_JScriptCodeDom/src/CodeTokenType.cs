@@ -1,0 +1,33 @@
+namespace JScriptCodeDom
+{
+    public enum CodeTokenType
+    {
+        None,
+        LineBreak,
+        Comment,
+        HtmlComment,
+        AspNetExpression,
+        Keyword,
+        Identity,
+        Number,
+        String,
+        RegExp,
+        Operator,
+        Semicolon,
+        Comma,
+        Colon,
+        Question,
+        Dot,
+        QuoteStart,
+        QuoteEnd,
+        BracketStart,
+        BracketEnd,
+        BlockStart,
+        BlockEnd,
+        LambdaArrow,
+        StringTemplateSingle,
+        StringTemplateBegin,
+        StringTemplatePart,
+        StringTemplateEnd
+    }
+}
