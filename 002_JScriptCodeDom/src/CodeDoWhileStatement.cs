@@ -25,7 +25,7 @@ namespace JScriptCodeDom
 		{
 			if(index == 1)
 				Condition = (CodeExpression)codeObj;
-			if(index == 2)
+			if(index == 0)
 				Block = (CodeBlock)codeObj;
 		}
 

@@ -3690,8 +3690,8 @@ namespace JScriptCodeDom
 			{
 			    int rp = CodeParser.GetPriority(ber.Operator);
 			    // On the right side, equal priority also rotates, so a - (b - c) built by a
-			    // right-leaning parse becomes (a - b) - c.
-			    if (p >= rp)
+			    // right-leaning parse becomes (a - b) - c. Assignments group to the right and stay.
+			    if (p >= rp && p != -1)
 			    {
 			        return (CodeParser.AdjustBinaryOperator(new CodeBinaryOperatorExpression(new CodeBinaryOperatorExpression(boe.LeftExpression, boe.Operator, ber.LeftExpression), ber.Operator, ber.RightExpression)));
 			    }

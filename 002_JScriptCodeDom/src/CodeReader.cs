@@ -127,14 +127,13 @@ namespace JScriptCodeDom
             int eidx = -1;
             int sidx = eidx + 1;
 
-            // The loop counts the '\n' chars at positions up to p, so a '\n' at p itself counts as
-            // ending the current line. sidx ends as the start of p's line, and the column is
-            // 0-based.
+            // The loop counts the '\n' chars before p, so a '\n' at p itself still belongs to the
+            // current line. sidx ends as the start of p's line, and the column is 0-based.
             while (true)
             {
                 sidx = eidx + 1;
                 eidx = s.IndexOf('\n', sidx);
-                if (eidx == -1 || eidx > p) break;
+                if (eidx == -1 || eidx >= p) break;
                 line++;
             }
             column = p - sidx;

@@ -74,6 +74,14 @@ namespace JScriptCodeDom.Tests
         }
 
         [Fact]
+        public void ParseErrorAtLineBreakNamesTheLineItEnds()
+        {
+            var e = Assert.Throws<CodeParseException>(() => CodeParser.Parse("var a = 1;\nfoo(]\n", null, 0, false));
+            Assert.Contains("Line 2, Char 5 ", e.Message);
+            Assert.Equal(5, e.Column);
+        }
+
+        [Fact]
         public void ParseErrorAtEndOfInput()
         {
             var e = Assert.Throws<CodeParseException>(() => CodeParser.Parse("function f( {", null, 0, false));

@@ -93,6 +93,31 @@ namespace JScriptCodeDom.Tests
         }
 
         [Fact]
+        public void ChainedAssignmentGroupsToTheRight()
+        {
+            CodeRoot root = CodeParser.Parse("a = b = c;");
+            var assign = (CodeBinaryOperatorExpression)((CodeExpressionStatement)root.Statements[0]).Expression;
+            Assert.Equal("a", assign.LeftExpression.ToString());
+            Assert.Equal("b=c", assign.RightExpression.ToString());
+            Assert.True(Name(root, "b").IsBeSetted);
+        }
+
+        [Fact]
+        public void SetChildZeroReplacesTheBlockOfLoopsAndCases()
+        {
+            CodeRoot root = CodeParser.Parse("while (a) b(); do c(); while (d); switch (e) { case 1: f(); }");
+            var owners = new CodeObject[] { root.Statements[0], root.Statements[1], ((CodeSwitchStatement)root.Statements[2]).Cases[0] };
+            foreach (CodeObject owner in owners)
+            {
+                var block = new CodeBlock(root);
+                block.Statements.Add(new CodeIdentityExpression("g").CreateStatement());
+                owner.SetChild(0, block);
+                Assert.Same(block, owner.GetChild(0));
+            }
+            Assert.Equal("while(a){g;};do{g;}while(d);;switch(e){case 1:g;};", root.ToString());
+        }
+
+        [Fact]
         public void IsReferenceIsFalseOnlyInNamePositions()
         {
             CodeRoot root = CodeParser.Parse("a.b; x = {c: d}; try {} catch (e) {}");
