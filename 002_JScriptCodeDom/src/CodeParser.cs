@@ -1827,9 +1827,9 @@ namespace JScriptCodeDom
             // The depth counter lets ContinueExpressionCore stop at part tokens only while a
             // template is open.
             parseStringTemplateDeepth++;
+            var tsItem = new CodeStringTemplateItem();
             while (true)
             {
-                var tsItem = new CodeStringTemplateItem();
                 var quoteExp = ParseFullExpression(true, false);
 
                 if (tsItem.InnerExpression == null)
@@ -1866,6 +1866,7 @@ namespace JScriptCodeDom
                 {
                     if (tsItem.Suffix.Type == CodeTokenType.StringTemplatePart)
                     {
+                        tsItem = new CodeStringTemplateItem();
                         continue;
                     }
                     else

@@ -84,7 +84,8 @@ namespace JScriptCodeDom
             ps.Add(val);
             foreach (var it in this.Items)
             {
-                ps.Add(it.InnerExpression);
+                // A comma expression is parenthesized, or its parts would become separate arguments.
+                ps.Add(it.InnerExpression is CodeCommaExpression ? new CodeQuoteExpression(it.InnerExpression) : it.InnerExpression);
             }
 
             CodeFunctionCallExpression exp = new CodeFunctionCallExpression(templateCall, ps);

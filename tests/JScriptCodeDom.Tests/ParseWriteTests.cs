@@ -64,6 +64,13 @@ namespace JScriptCodeDom.Tests
         }
 
         [Fact]
+        public void CommaInTemplateKeepsEveryPart()
+        {
+            Assert.Equal("x=(\"a\".concat((b(),c)));", Write("x = `a${b(), c}`", false));
+            Assert.EndsWith("t(_$jsoTT(1,Object.defineProperty([\"\",\"\"],\"raw\",{value:[\"\",\"\"]})),(b(),c));", Write("t`${b(), c}`", false));
+        }
+
+        [Fact]
         public void ParseErrorNamesLineCharAndContext()
         {
             var e = Assert.Throws<CodeParseException>(() => CodeParser.Parse("var x = {a: 1,,};\nlet y;", "bad.js", 0, false));
