@@ -14,9 +14,9 @@ namespace JScriptCodeDom
         public bool Async;
         public bool Export;
         public bool IsColonMember;
-        // "get" 或 "set"
+        // "get" or "set"
         public string PropertyMode;
-        // '*' 表示生成器
+        // '*' marks a generator
         public char SpecalChar;
 
         public CodeFunctionExpression(CodeRoot root, CodeBody parent)

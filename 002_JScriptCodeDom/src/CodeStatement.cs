@@ -9,7 +9,7 @@ namespace JScriptCodeDom
         public bool HaveLineBreak;
         public bool HaveSemicolon;
         public bool SkipSemi;
-        // 用于 CodeStatementCollection.InsertPriority 的排序
+        // the order key of CodeStatementCollection.InsertPriority
         internal int _priority;
 
         protected abstract void WriteStatementCode(CodeWriter writer);
