@@ -33,7 +33,8 @@ namespace JScriptCodeDom
         public override void WriteCode(CodeWriter writer)
         {
             writer.Write(Keyword);
-            Expression.WriteCode(writer);
+            if (Expression != null)
+                Expression.WriteCode(writer);
         }
     }
 }

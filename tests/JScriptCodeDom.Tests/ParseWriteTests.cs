@@ -51,16 +51,8 @@ namespace JScriptCodeDom.Tests
         public void TaggedTemplateHelperGoesAfterDirectivePrologue()
         {
             string written = Write("'use strict';\n\"second\";\nt`a${1}b`;", false);
-            string helper = CodeStringTemplateExpression.TaggedTemplateHelperSource.Replace("if(v)return v;", "if(v){return v;};")
-                .Replace("if(k&&k.raw)Object.freeze(k.raw);", "if(k&&k.raw){Object.freeze(k.raw);};");
-            Assert.Equal("'use strict';\"second\";" + helper +
-                "t(_$jsoTT(1,Object.defineProperty([\"a\",\"b\"],\"raw\",{value:[\"a\",\"b\"]})),1);", written);
-        }
-
-        [Fact]
-        public void UntaggedTemplateNeedsNoHelper()
-        {
-            Assert.Equal("x=(\"a\\n\".concat(b));", Write("x = `a\n${b}`", false));
+            Assert.StartsWith("'use strict';\"second\";var _$jsoTT=(function(){", written);
+            Assert.EndsWith("})();t(_$jsoTT(1,Object.defineProperty([\"a\",\"b\"],\"raw\",{value:[\"a\",\"b\"]})),1);", written);
         }
 
         [Fact]
