@@ -311,13 +311,26 @@ namespace JScriptCodeDom
 
 		private void ParseBlock()
 		{
+            // The leading string-literal statements of the script or of a function body form its
+            // directive prologue; a plain block has none.
+            bool prologue = this.statements == this.body.Statements;
 			while (true)
 			{
+                // The first token is looked at, because a template literal also gives a string
+                // expression.
+                prologue = prologue && this.SkipBlanksAndPeek(false).Type == CodeTokenType.String;
 				CodeStatement cs = this.ParseStatement();
 
                 if (cs == null)
                 {
                     return;
+                }
+
+                CodeStringExpression directive = prologue && cs is CodeExpressionStatement ? ((CodeExpressionStatement)cs).Expression as CodeStringExpression : null;
+                prologue = directive != null;
+                if (prologue)
+                {
+                    directive.IsDirective = true;
                 }
 
                 this.statements.Add(cs);

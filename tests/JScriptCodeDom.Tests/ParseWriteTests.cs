@@ -41,6 +41,13 @@ namespace JScriptCodeDom.Tests
         }
 
         [Fact]
+        public void DirectivePrologueKeepsItsSourceSpelling()
+        {
+            string source = "'use\\x20strict';\nfunction f() { 'use\\x20strict'; { 'a\\x20b' } 'c\\x20d' }";
+            Assert.Equal("'use\\x20strict';function f(){'use\\x20strict';{'a b';};'c d';};", Write(source, false));
+        }
+
+        [Fact]
         public void LineModePutsStatementsOnLinesAndIndentsBlocks()
         {
             string expected = "if(a){\n    b();\n    while(c){\n        d();\n    };\n}else {\n    e();\n};\nf();\n";

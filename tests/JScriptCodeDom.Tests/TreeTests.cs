@@ -175,7 +175,6 @@ namespace JScriptCodeDom.Tests
         public void InsertPriorityKeepsDirectivesFirstAndOrdersByPriority()
         {
             CodeRoot root = CodeParser.Parse("'use strict'; f();");
-            ((CodeStringExpression)((CodeExpressionStatement)root.Statements[0]).Expression).IsDirective = true;
             CodeStatementCollection statements = root.Statements;
             statements.RemoveAt(1);
             foreach (var name in new[] { "p5", "p1", "p3" })
