@@ -1076,6 +1076,34 @@ namespace JScriptCodeDom
         // ReadToken(false) : /a/.test('xxx')  ->  '/' , 'a' '/' ' ' , '.' , 'test' , '(' , "'" , 'xxx'  , "'" , ')'
         // ReadToken(true)  : /a/.test('xxx')  ->   '/a/', '.' , 'test' , '(' , "'" , 'xxx' , "'" , ')'
 
+        /// <summary>
+        /// Tells whether line breaks and comments, one of them holding a line break, come before a
+        /// "++" or "--". By automatic semicolon insertion that operator starts the next statement
+        /// and is not a postfix on the left value, so the expression ends before the line break,
+        /// which stays unread for every enclosing call. The reader position is restored.
+        /// </summary>
+        private bool IsUpdateOperatorOnNextLine()
+        {
+            ReaderPosition pos = this.reader.SavePosition();
+            bool linebreak = false;
+            try
+            {
+                while (true)
+                {
+                    CodeToken t = this.reader.ReadToken(true);
+                    if (t.Type != CodeTokenType.LineBreak && t.Type != CodeTokenType.Comment)
+                    {
+                        return linebreak && (t.Value == "++" || t.Value == "--");
+                    }
+                    linebreak |= t.Type == CodeTokenType.LineBreak || t.Value.IndexOf('\n') != -1;
+                }
+            }
+            finally
+            {
+                this.reader.LoadPosition(pos);
+            }
+        }
+
         private void PushSkipExceptionToken(CodeToken token, bool bskip)
         {
             if (this._skipexps == null)
@@ -1136,7 +1164,7 @@ namespace JScriptCodeDom
 
 		private CodeExpression ContinueExpressionCore( CodeExpression leftexp , bool allowcommer, bool parsingFunctionStatement )
 		{
-            bool bAfterLineBreak = false;
+            bool bBlanksChecked = false;
 
             for (; ; )
 			{
@@ -1165,6 +1193,17 @@ namespace JScriptCodeDom
                             return  leftexp;
                         }
                     }
+                }
+
+                // The line breaks and comments before the next token are looked through once per
+                // call, when the first of them is reached.
+                if ((ct.Type == CodeTokenType.LineBreak || ct.Type == CodeTokenType.Comment) && !bBlanksChecked)
+                {
+                    if (IsUpdateOperatorOnNextLine())
+                    {
+                        return leftexp;
+                    }
+                    bBlanksChecked = true;
                 }
 
 				switch (ct.Type)
@@ -1277,13 +1316,6 @@ namespace JScriptCodeDom
                         {
                             return leftexp;
                         }
-                        // A "++" or "--" that follows a line break starts the next statement,
-                        // following automatic semicolon insertion. It is not a postfix on the left
-                        // value.
-                        if ((ct.Value == "++" || ct.Value == "--") & bAfterLineBreak)
-                        {
-                            return leftexp;
-                        }
                         // "!" and "~" can only be prefix operators, so they never continue a left
                         // expression.
                         if (ct.Value == "!" || ct.Value == "~")
@@ -1359,7 +1391,6 @@ namespace JScriptCodeDom
                     return ParseQuestionExpression(leftexp);
 				case CodeTokenType.LineBreak:
                     this.reader.ReadToken(true);
-                    bAfterLineBreak = true;
                     continue;
 				case CodeTokenType.Comment:
 					this.reader.ReadToken(true);

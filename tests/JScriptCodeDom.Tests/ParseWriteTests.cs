@@ -41,6 +41,13 @@ namespace JScriptCodeDom.Tests
         }
 
         [Fact]
+        public void UpdateOperatorOnNextLineStartsTheNextStatement()
+        {
+            Assert.Equal("x=a;++x;", Write("x = a\n++x", false));
+            Assert.Equal("x=o.b;--x;", Write("x = o.b // c\n--x", false));
+        }
+
+        [Fact]
         public void DirectivePrologueKeepsItsSourceSpelling()
         {
             string source = "'use\\x20strict';\nfunction f() { 'use\\x20strict'; { 'a\\x20b' } 'c\\x20d' }";
