@@ -133,7 +133,7 @@ namespace JScriptCodeDom
             {
                 Condition = (CodeExpression)codeObj;
             }
-            if(index==2)
+            if(index==0)
             {
                 Block = (CodeBlock)codeObj;
             }
@@ -175,7 +175,7 @@ namespace JScriptCodeDom
             {
                 Condition = (CodeExpression)codeObj;
             }
-            if (index == 2)
+            if (index == 0)
             {
                 Block = (CodeBlock)codeObj;
             }
@@ -220,7 +220,7 @@ namespace JScriptCodeDom
             {
                 Condition = (CodeExpression)codeObj;
             }
-            if (index == 2)
+            if (index == 0)
             {
                 Block = (CodeBlock)codeObj;
             }
