@@ -66,12 +66,13 @@ namespace JScriptCodeDom
         }
 
         /// <summary>
-        /// Turns a dotted path back into an expression: "0.x" on obj yields obj[0].x. Numeric
-        /// segments become bracket access, all others member access.
+        /// Turns a path back into an expression: "0.x" on obj yields obj[0].x, and the map's
+        /// "b[0]" or "0[1]" yields obj.b[0] or obj[0][1]. Numeric segments become bracket access,
+        /// all others member access.
         /// </summary>
         public static CodeExpression BuildPathReference(CodeExpression left, string path)
         {
-            foreach (var name in path.Split(new char[] { '.' }))
+            foreach (var name in path.Replace("[", ".").Replace("]", "").Split(new char[] { '.' }))
             {
                 int i;
                 if (int.TryParse(name, out i))
@@ -172,8 +173,7 @@ namespace JScriptCodeDom
                     else if (item is CodeBinaryOperatorExpression)
                     {
                         var a = (CodeBinaryOperatorExpression) item;
-                        if (a.LeftExpression is CodeIdentityExpression)
-                            map[((CodeIdentityExpression)a.LeftExpression).Name] = CombineName(prefix, i.ToString()); 
+                        BuildMap(map, a.LeftExpression, CombineName(prefix, i.ToString()));
                     }
                     else if (item is CodeFunctionCallExpression)
                     {
@@ -191,8 +191,7 @@ namespace JScriptCodeDom
             else if (exp is CodeBinaryOperatorExpression)
             {
                 var bexp = (CodeBinaryOperatorExpression)exp;
-                if (bexp.LeftExpression is CodeIdentityExpression)
-                    map[((CodeIdentityExpression)bexp.LeftExpression).Name] = prefix;
+                BuildMap(map, bexp.LeftExpression, prefix);
             }
         }
 

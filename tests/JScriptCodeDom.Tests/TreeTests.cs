@@ -145,7 +145,7 @@ namespace JScriptCodeDom.Tests
         [Fact]
         public void DestructuringMapsNamesToPaths()
         {
-            CodeRoot root = CodeParser.Parse("var {a, b: [c, , ...d], e: {f = 1}} = o, g = 1;");
+            CodeRoot root = CodeParser.Parse("var {a, b: [c, , ...d], e: {f = 1}} = o, g = 1, [x, [h] = [], {k: [m] = []}] = p;");
             var vars = (CodeVariableDeclarationStatement)root.Statements[0];
             var decl = (CodeVariableDeclarationExpression)vars.Variables[0];
             var map = decl.GetDistructionPathMap();
@@ -156,6 +156,9 @@ namespace JScriptCodeDom.Tests
             ((CodeVariableDeclarationExpression)vars.Variables[1]).AddNameToList(names);
             Assert.Equal(new[] { "a", "c", "d", "f", "g" }, names);
             Assert.Throws<System.Exception>(() => ((CodeVariableDeclarationExpression)vars.Variables[1]).GetDistructionPathMap());
+            var nested = ((CodeVariableDeclarationExpression)vars.Variables[2]).GetDistructionPathMap();
+            Assert.Equal("p[1][0]", CodeVariableDeclarationExpression.BuildPathReference(new CodeIdentityExpression("p"), nested["h"]).ToString());
+            Assert.Equal("p[2].k[0]", CodeVariableDeclarationExpression.BuildPathReference(new CodeIdentityExpression("p"), nested["m"]).ToString());
         }
 
         [Fact]
