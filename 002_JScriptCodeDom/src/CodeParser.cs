@@ -3768,6 +3768,7 @@ namespace JScriptCodeDom
                 case "&&=":
                 case "<<=":
                 case ">>>=":
+                case "??=":
                 case "<<<=":
                     // Includes "<<<=", which has no JavaScript counterpart; it is still ranked as
                     // an assignment.
@@ -3796,9 +3797,9 @@ namespace JScriptCodeDom
                     return 7;
                 // Nullish coalescing
                     case "??":
-                    // "??" is placed between equality and relational here; AdjustBinaryOperator
-                    // relies only on these relative numbers.
-                    return 8;
+                    // "??" ranks with "||": JavaScript refuses to mix the two without parentheses,
+                    // and both bind more loosely than every other binary operator.
+                    return 2;
                 //Relational
                     case "<":
                     case ">":

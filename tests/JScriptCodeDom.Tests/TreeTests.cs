@@ -90,15 +90,20 @@ namespace JScriptCodeDom.Tests
             Assert.Equal("a*b+c-d", and.LeftExpression.ToString());
             Assert.Equal("-", ((CodeBinaryOperatorExpression)and.LeftExpression).Operator);
             Assert.Equal("==", ((CodeBinaryOperatorExpression)and.RightExpression).Operator);
+
+            var nullish = (CodeBinaryOperatorExpression)((CodeExpressionStatement)CodeParser.Parse("a ?? b == c").Statements[0]).Expression;
+            Assert.Equal("??", nullish.Operator);
+            Assert.Equal("b==c", nullish.RightExpression.ToString());
         }
 
         [Fact]
         public void ChainedAssignmentGroupsToTheRight()
         {
-            CodeRoot root = CodeParser.Parse("a = b = c;");
+            CodeRoot root = CodeParser.Parse("a = b = c; x ??= y ??= z;");
             var assign = (CodeBinaryOperatorExpression)((CodeExpressionStatement)root.Statements[0]).Expression;
             Assert.Equal("a", assign.LeftExpression.ToString());
             Assert.Equal("b=c", assign.RightExpression.ToString());
+            Assert.Equal("y??=z", ((CodeBinaryOperatorExpression)((CodeExpressionStatement)root.Statements[1]).Expression).RightExpression.ToString());
             Assert.True(Name(root, "b").IsBeSetted);
         }
 
