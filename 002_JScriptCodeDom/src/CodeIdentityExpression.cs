@@ -155,12 +155,14 @@ namespace JScriptCodeDom
                             case "-=":
                             case "*=":
                             case "/=":
+                            case "%=":
                             case "&=":
                             case "|=":
                             case "^=":
                             case "**=":
                             case "&&=":
                             case "||=":
+                            case "??=":
                             case ">>=":
                             case "<<=":
                             case ">>>=":

@@ -138,9 +138,11 @@ namespace JScriptCodeDom.Tests
         [Fact]
         public void IsBeSettedFindsAssignedNames()
         {
-            CodeRoot root = CodeParser.Parse("x = 1; y += 2; z++; --v; w == 1; typeof t;");
+            CodeRoot root = CodeParser.Parse("x = 1; y += 2; z++; --v; w == 1; typeof t; r %= 2; u ??= 3;");
             Assert.True(Name(root, "x").IsBeSetted);
             Assert.True(Name(root, "y").IsBeSetted);
+            Assert.True(Name(root, "r").IsBeSetted);
+            Assert.True(Name(root, "u").IsBeSetted);
             Assert.True(Name(root, "z").IsBeSetted);
             Assert.True(Name(root, "v").IsBeSetted);
             Assert.False(Name(root, "w").IsBeSetted);
