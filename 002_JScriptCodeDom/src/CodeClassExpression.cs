@@ -40,6 +40,7 @@ namespace JScriptCodeDom
         {
             if (index == 0) Name = (CodeIdentityExpression)codeObj;
             if (index == 1) BaseName = (CodeExpression)codeObj;
+            if (index == 2) Body = (CodeClassBody)codeObj;
         }
         protected override CodeObject GetChildInternal(int index)
         {
