@@ -167,6 +167,7 @@ internal class ParallelManager
                     // running when Continue returns or throws. Only the last error in list order
                     // is kept.
                     thread.WaitHandle.WaitOne();
+                    thread.WaitHandle.Dispose();
                     if (thread.Error != null)
                     {
                         error = thread.Error;
@@ -367,8 +368,10 @@ internal class ParallelManager
                             if (wc > 200)
                             {
                                 // The thread is exiting while marked free, so it leaves the free
-                                // count.
+                                // count and the live count under this lock; RunThread then starts
+                                // a new thread for an item queued after this point.
                                 _freecount--;
+                                _currcount--;
                                 return;
                             }
                         }
@@ -395,11 +398,12 @@ internal class ParallelManager
             }
             finally
             {
-                // The live count drops on every exit path, including an exception from an action,
-                // so RunThread can start a replacement.
+                // The live count also drops when an action throws, so RunThread can start a
+                // replacement. An idle exit (wc over 200) has lowered it already.
                 lock (_actions)
                 {
-                    _currcount -= 1;
+                    if (wc <= 200)
+                        _currcount -= 1;
                 }
             }
         }
