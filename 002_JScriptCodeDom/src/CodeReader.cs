@@ -65,18 +65,19 @@ namespace JScriptCodeDom
 
             bool _;
             // The map is built under a lock with a second check, so when several threads call this
-            // at first use, only one thread builds it.
+            // at first use, only one thread builds it; it is published only once it is full.
             if (_keywordmap == null)
             {
                 lock (keywords)
                 {
                     if (_keywordmap == null)
                     {
-                        _keywordmap = new Dictionary<string, bool>();
+                        var map = new Dictionary<string, bool>();
                         foreach (var k in keywords)
                         {
-                            _keywordmap[k] = true;
+                            map[k] = true;
                         }
+                        _keywordmap = map;
                     }
                 }
             }
@@ -208,9 +209,7 @@ namespace JScriptCodeDom
                 if (s == null) return null;
 
                 int start = Math.Max(0, p - 10);
-                // Ends at l-1, so the last char of the input is never included. At p = l the start
-                // is greater than the end, and Substring throws.
-                int end = Math.Min(l - 1, p + 30);
+                int end = Math.Min(l, p + 30);
 
                 return s.Substring(start, end - start);
             }
@@ -223,7 +222,7 @@ namespace JScriptCodeDom
             {
                 if (s == null) return null;
                 int start = Math.Max(0, p);
-                int end = Math.Min(l - 1, p + 100);
+                int end = Math.Min(l, p + 100);
 
                 return s.Substring(start, end - start);
             }
