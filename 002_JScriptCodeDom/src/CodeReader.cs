@@ -1027,10 +1027,10 @@ namespace JScriptCodeDom
                     p++;
                     // flags follow as an identity or keyword token
                     {
-                        // Flags are taken as the following identifier or keyword token. Because
-                        // ReadToken skips blanks first, "/a/ g" also picks up g as flags.
+                        // Flags are taken as the identifier or keyword token that follows the "/"
+                        // directly, so in "/a/ in o" the "in" stays an operator.
                         CodeTokenType type = PeekToken(false).Type;
-                        if (type == CodeTokenType.Identity || type == CodeTokenType.Keyword)
+                        if (p < l && !char.IsWhiteSpace(s[p]) && (type == CodeTokenType.Identity || type == CodeTokenType.Keyword))
                         {
                             string s1 = ReadToken(true).Value;
                             b.Append(s1);

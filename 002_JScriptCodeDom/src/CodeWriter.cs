@@ -13,10 +13,12 @@ namespace JScriptCodeDom
         private StringBuilder _code = new StringBuilder();
         private int _level;
         private bool _lineStart;
+        private string _last = "";
 
         /// <summary>
-        /// A space is put between two identifier chars, and between "++", "--" or "//" that would
-        /// otherwise join, so "typeof x" and "a- -b" keep their meaning.
+        /// A space is put between two identifier chars, between "++", "--" or "//" that would
+        /// otherwise join, and between a regular expression's closing "/" and a name, so
+        /// "typeof x", "a- -b" and "/a/ in o" keep their meaning.
         /// </summary>
         public void Write(string code)
         {
@@ -32,10 +34,12 @@ namespace JScriptCodeDom
                 char last = _code[_code.Length - 1];
                 char first = code[0];
                 if ((IsIdentityChar(last) && IsIdentityChar(first)) ||
-                    (last == first && (first == '+' || first == '-' || first == '/')))
+                    (last == first && (first == '+' || first == '-' || first == '/')) ||
+                    (last == '/' && _last.Length > 1 && IsIdentityChar(first)))
                     _code.Append(' ');
             }
             _code.Append(code);
+            _last = code;
         }
 
         private static bool IsIdentityChar(char c)
