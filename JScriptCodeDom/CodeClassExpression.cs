@@ -17,10 +17,10 @@ namespace JScriptCodeDom
         /// </summary>
         public override int ChildCount { get { return 3; } }
 
-        private static int nexclsindex = 10000;
+        private static int nextclsindex = 10000;
 
         private long _clsindex;
-        private string _un;
+        private string _uniquename;
 
         /// <summary>
         /// The name is created on the first call and kept, so later calls return the same value;
@@ -28,12 +28,12 @@ namespace JScriptCodeDom
         /// </summary>
         public string GetUniqueName()
         {
-            if (_un == null)
+            if (_uniquename == null)
             {
-                _clsindex = ++nexclsindex;
-                _un = "_$cl" + _clsindex.ToString();
+                _clsindex = ++nextclsindex;
+                _uniquename = "_$cl" + _clsindex.ToString();
             }
-            return _un;
+            return _uniquename;
         }
 
         public override void SetChildInternal(int index, CodeObject codeObj)

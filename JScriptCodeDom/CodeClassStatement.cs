@@ -8,13 +8,13 @@ namespace JScriptCodeDom
         /// <summary>
         /// This counter is separate from the one in CodeClassExpression, and both start at 10000.
         /// </summary>
-        private static int nexclsindex = 10000;
+        private static int nextclsindex = 10000;
         public CodeClassExpression Expression;
 
         public bool Export;
 
         private long _clsindex;
-        private string _un;
+        private string _uniquename;
         public CodeClassStatement(CodeRoot root, CodeBody parent)
         {
             Expression = new CodeClassExpression(root, parent);
@@ -30,12 +30,12 @@ namespace JScriptCodeDom
         /// </summary>
         public string GetUniqueName()
         {
-            if (_un == null)
+            if (_uniquename == null)
             {
-                _clsindex = ++nexclsindex;
-                _un = "_$cl" + _clsindex.ToString();
+                _clsindex = ++nextclsindex;
+                _uniquename = "_$cl" + _clsindex.ToString();
             }
-            return _un;
+            return _uniquename;
         }
 
         public override void SetChildInternal(int index, CodeObject codeObj)

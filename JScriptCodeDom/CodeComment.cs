@@ -4,7 +4,7 @@ namespace JScriptCodeDom
 {
     public class CodeComment : CodeObject
     {
-        private string c;
+        private string _comment;
 
         public CodeComment(string comment)
         {
@@ -13,24 +13,24 @@ namespace JScriptCodeDom
             {
                 throw new System.ArgumentNullException("comment");
             }
-            c = comment;
+            _comment = comment;
         }
 
         public string Comment
         {
             get
             {
-                return c;
+                return _comment;
             }
         }
 
         public override void WriteCode(CodeWriter writer)
         {        
-            writer.Write(c);
+            writer.Write(_comment);
             // A line comment runs to the end of its line, so a newline must follow it. Otherwise
             // the next written token would become part of the comment. Block comments close
             // themselves and need no newline.
-            if (c.StartsWith("//"))
+            if (_comment.StartsWith("//"))
             {
                 writer.WriteLine();
             }

@@ -183,7 +183,7 @@ namespace JScriptCodeDom
         {
             get
             {
-                if (SkipQutoe() is CodeTypeOfExpression)
+                if (SkipQuote() is CodeTypeOfExpression)
                     return true;
                 return false;
             }
@@ -193,7 +193,7 @@ namespace JScriptCodeDom
         /// Walks up past any chain of parenthesis nodes to the first real parent; returns null if
         /// none exists.
         /// </summary>
-        CodeObject SkipQutoe()
+        CodeObject SkipQuote()
         {
             CodeObject exp = Parent;
             while (exp != null)

@@ -1149,7 +1149,7 @@ namespace JScriptCodeDom
                 // keeps its own start position.
                 if (s != null && s != leftexp)
                 {
-                    s.CharIndex = _continuepos.v1;
+                    s.CharIndex = _continuepos.Position;
                 }
             }
             finally
@@ -1269,7 +1269,7 @@ namespace JScriptCodeDom
                         // Inside call arguments the enclosing skip rules are suspended, so f(a, b)
                         // in a var list does not end at the inner comma. They are restored in
                         // finally, even when argument parsing throws.
-                        var oldskipexps2 = _skipexps;
+                        var oldskipexps = _skipexps;
                         _skipexps = null;
                         CodeFunctionCallExpression fc;
                         try
@@ -1278,7 +1278,7 @@ namespace JScriptCodeDom
                         }
                         finally
                         {
-                            _skipexps = oldskipexps2;
+                            _skipexps = oldskipexps;
                         }
 
                         ReadAndCheckToken(CodeTokenType.QuoteEnd);
@@ -1294,7 +1294,7 @@ namespace JScriptCodeDom
                             }
                         }
                         this.reader.ReadToken(true);
-                        var celexps = _skipexps;
+                        var oldskipexps = _skipexps;
                         _skipexps = null;
                         CodeBracketCallExpression bc;
                         try
@@ -1303,7 +1303,7 @@ namespace JScriptCodeDom
                         }
                         finally
                         {
-                            _skipexps = celexps;
+                            _skipexps = oldskipexps;
                         }
                         ReadAndCheckToken(CodeTokenType.BracketEnd);
                         return bc;
@@ -1747,7 +1747,7 @@ namespace JScriptCodeDom
                         // Parentheses, object and array literals clear the skip rules, so their
                         // inner commas and "in" are parsed normally; the rules are restored in
                         // finally.
-                        var olddexps2 = _skipexps;
+                        var oldskipexps = _skipexps;
                         _skipexps = null;
                         try
                         {
@@ -1755,12 +1755,12 @@ namespace JScriptCodeDom
                         }
                         finally
                         {
-                            _skipexps = olddexps2;
+                            _skipexps = oldskipexps;
                         }
                     }
 				case CodeTokenType.BlockStart:
                     {
-                        var oldexps = _skipexps;
+                        var oldskipexps = _skipexps;
                         _skipexps = null;
                         try
                         {
@@ -1768,12 +1768,12 @@ namespace JScriptCodeDom
                         }
                         finally
                         {
-                            _skipexps = oldexps;
+                            _skipexps = oldskipexps;
                         }
                     }
 				case CodeTokenType.BracketStart:
                     {
-                        var olddexps = _skipexps;
+                        var oldskipexps = _skipexps;
                         _skipexps = null;
                         try
                         {
@@ -1781,7 +1781,7 @@ namespace JScriptCodeDom
                         }
                         finally
                         {
-                            _skipexps = olddexps;
+                            _skipexps = oldskipexps;
                         }
                     }
 				case CodeTokenType.Operator:
@@ -2974,9 +2974,9 @@ namespace JScriptCodeDom
         private CodeExpression ParseBracketArrayExpression()
 		{
 			this.ReadAndCheckToken(CodeTokenType.BracketStart);
-			var pcsc = new CodeBracketArrayExpression( this.ParseCommaSplitedCollection());
+			var arrexp = new CodeBracketArrayExpression( this.ParseCommaSplitedCollection());
 			this.ReadAndCheckToken(CodeTokenType.BracketEnd);
-            return pcsc;
+            return arrexp;
 		}
 
 
@@ -2987,7 +2987,7 @@ namespace JScriptCodeDom
 		private CodeExpression ParseBlockObjectExpression()
 		{
 			this.ReadAndCheckToken(CodeTokenType.BlockStart);
-			var pcsc = new CodeBlockObjectExpression();
+			var objexp = new CodeBlockObjectExpression();
 
             PushSkipExceptionToken(new CodeToken(CodeTokenType.Comma), true);
             try
@@ -3161,7 +3161,7 @@ namespace JScriptCodeDom
                             }
                         }
                         
-                        pcsc.Arguments.Add(pi);
+                        objexp.Arguments.Add(pi);
                         // A property without a trailing comma ends the literal; the loop also ends
                         // at "}" after a trailing comma.
                         if (SkipBlanksAndPeek(true).Type != CodeTokenType.Comma)
@@ -3182,7 +3182,7 @@ namespace JScriptCodeDom
                 PopSkipExceptionToken();
             }
             this.ReadAndCheckToken(CodeTokenType.BlockEnd);
-			return pcsc;
+			return objexp;
 		}
 
 
@@ -3275,15 +3275,15 @@ namespace JScriptCodeDom
         {
             // Reads the label name, then the colon with value-before set, so a regex after the
             // label lexes correctly.
-            string str2 = this.reader.ReadToken(false).Value;
+            string label = this.reader.ReadToken(false).Value;
             this.reader.ReadToken(true);
             CodeStatement cs = ParseStatement(false);
             // A label at the end of a block is rejected.
             if (cs == null)
             {
-                throw new Exception("Missing statement after label '" + str2 + "'");
+                throw new Exception("Missing statement after label '" + label + "'");
             }
-            return new CodeLabelStatement(str2, cs);
+            return new CodeLabelStatement(label, cs);
         }
 
         /// <summary>

@@ -243,7 +243,7 @@ namespace JScriptCodeDom
         // Save current position, postion and template deepth
         public ReaderPosition SavePosition()
         {
-            return new ReaderPosition { v1 = p, v2 = stringTemplateDeepth };
+            return new ReaderPosition { Position = p, TemplateDepth = stringTemplateDeepth };
         }
 
         // Load position, last time save by SavePosition()
@@ -251,8 +251,8 @@ namespace JScriptCodeDom
         {
             // Restores a position and template depth taken from SavePosition on this same reader.
             // The values are not checked.
-            this.p = cookie.v1;
-            this.stringTemplateDeepth = cookie.v2;
+            this.p = cookie.Position;
+            this.stringTemplateDeepth = cookie.TemplateDepth;
         }
 
         // close reader
@@ -629,15 +629,15 @@ namespace JScriptCodeDom
                 case '\"':
                 case '\'':
                     {
-                        int button = p;
+                        int start = p;
                         var str = new CodeToken(CodeTokenType.String, ReadString(), c);
                         // Raw holds the text between the quotes, and is set only when that text
                         // contains a backslash. For a string of length 2 the search range is empty
                         // and Raw stays unset.
-                        if (p - button >= 2 && s.IndexOf('\\', button + 1, p - button - 2) >= 0)
+                        if (p - start >= 2 && s.IndexOf('\\', start + 1, p - start - 2) >= 0)
                         {
                             // only if the raw text contains backslash do we need raw.
-                            str.Raw = s.Substring(button + 1, p - button - 2);
+                            str.Raw = s.Substring(start + 1, p - start - 2);
                         }
                         return str;
                     }
@@ -993,7 +993,7 @@ namespace JScriptCodeDom
             CheckNotEOF();
             if (Read() != '/') throw new Exception("current char is not '/' ");
 
-            bool inbig = false;
+            bool inclass = false;
             StringBuilder b = new StringBuilder();
             b.Append('/');
 
@@ -1011,14 +1011,14 @@ namespace JScriptCodeDom
                     p++;
                     b.Append(s[p]);
                 }
-                else if (inbig)
+                else if (inclass)
                 {
-                    if (c == ']') inbig = false;
+                    if (c == ']') inclass = false;
                     b.Append(c);
                 }
                 else if (c == '[')
                 {
-                    inbig = true;
+                    inclass = true;
                     b.Append(c);
                 }
                 else if (c == '/')
@@ -1413,15 +1413,15 @@ namespace JScriptCodeDom
         {
             // Reads up to three digits from 0 to 8 in base 8, stopping early at any other char.
             // For example, "12" gives 10. It reads s[p] without checking the bound.
-            int nm = 0;
+            int value = 0;
             for (int i = 0; i < 3; i++)
             {
                 char c = s[p];
                 if (c < '0' || c > '8') break;
-                nm = nm * 8 + (c - '0');
+                value = value * 8 + (c - '0');
                 p++;
             }
-            return (char)nm;
+            return (char)value;
         }
 
         // Read comment from special position. 
@@ -1586,12 +1586,12 @@ namespace JScriptCodeDom
                             }
                             else if (c == 'e' || c == 'E')
                             {
-                                int xx = PeekOffset(1);
-                                if (xx == '+' || xx == '-')
+                                int next = PeekOffset(1);
+                                if (next == '+' || next == '-')
                                 {
                                     p++;
                                 }
-                                else if (xx < '0' || xx > '9')
+                                else if (next < '0' || next > '9')
                                 {
                                     break;
                                 }

@@ -1,11 +1,11 @@
 namespace JScriptCodeDom
 {
     /// <summary>
-    /// A saved CodeReader position: v1 is the char position, v2 the string template depth.
+    /// A saved CodeReader position: Position is the char position, TemplateDepth the string template depth.
     /// </summary>
     public struct ReaderPosition
     {
-        public int v1;
-        public int v2;
+        public int Position;
+        public int TemplateDepth;
     }
 }

@@ -44,7 +44,7 @@ namespace JScriptCodeDom.Tests
             Assert.Equal(CodeTokenType.StringTemplateBegin, reader.PeekToken(false).Type);
             Assert.Equal(CodeTokenType.StringTemplateBegin, reader.ReadToken(false).Type);
             reader.LoadPosition(saved);
-            Assert.Equal(saved.v1, reader.Position);
+            Assert.Equal(saved.Position, reader.Position);
             Assert.Equal(CodeTokenType.StringTemplateBegin, reader.ReadToken(false).Type);
         }
 
