@@ -1,5 +1,3 @@
-using System.CodeDom;
-using System.Reflection.Emit;
 namespace JScriptCodeDom
 {
     /// <summary>

@@ -241,7 +241,7 @@ namespace JScriptCodeDom
                 // When any tagged template was seen, a helper is prepended. It caches one frozen
                 // strings object per call-site number, so repeated evaluation of the same site
                 // returns the same object.
-                var h = Parse("var _$jsoTT=(function(){var c={};return function(i,k){var v=c[i];if(v)return v;if(k&&k.raw)Object.freeze(k.raw);c[i]=Object.freeze(k);return c[i];};})();");
+                var h = Parse(CodeStringTemplateExpression.TaggedTemplateHelperSource);
                 // The helper goes after the leading string-literal statements, so a directive such
                 // as "use strict" stays first and keeps its meaning.
                 int ins = DirectivePrologueEnd(root.Statements);
@@ -675,8 +675,7 @@ namespace JScriptCodeDom
             {
                 throw new Exception("decorated class member requires decorator");
             }
-            var s = new CodeDecoratedStatement(decorators, ParseClassMemberStatement());
-            return s;
+            return new CodeDecoratedStatement(decorators, ParseClassMemberStatement());
         }
 
         private CodeStatement ParseDecoratedClassStatement(CodeExpressionCollection decorators, bool exportAlreadyRead)
@@ -720,8 +719,7 @@ namespace JScriptCodeDom
                 throw new Exception("decorators are only supported on class declarations and class members");
             }
 
-            var s = new CodeDecoratedStatement(decorators, ParseClassStatement(exportAlreadyRead));
-            return s;
+            return new CodeDecoratedStatement(decorators, ParseClassStatement(exportAlreadyRead));
         }
 
         private bool IsClassElementNameStart(CodeToken token)
@@ -925,13 +923,10 @@ namespace JScriptCodeDom
                                     CodeToken ct = this.reader.PeekToken(false);
                                     if (ct.Value == "function" || ct.Value == "async")
                                     {
-                                        var s = new CodeSimpleStatement("export", this.ParseFullExpression(true, true, true));
-
-                                        return s;
+                                        return new CodeSimpleStatement("export", this.ParseFullExpression(true, true, true));
                                     }
                                     else{
-                                        var s = new CodeSimpleStatement("export",  this.ParseFullExpression(true, true));
-                                        return s;
+                                        return new CodeSimpleStatement("export",  this.ParseFullExpression(true, true));
                                     }
 
                                 }
@@ -1235,8 +1230,7 @@ namespace JScriptCodeDom
                                 return leftexp;
                             }
                             this.reader.ReadToken(true);
-                            var ret = new CodeBinaryOperatorExpression(leftexp, ct.Value, ParsePriorityExpression("binary"));
-                            return ret;
+                            return new CodeBinaryOperatorExpression(leftexp, ct.Value, ParsePriorityExpression("binary"));
                         }
                     }
                     return leftexp;
@@ -1974,8 +1968,7 @@ namespace JScriptCodeDom
             if (templatecall != null)
             {
                 var cc = new CodeExpressionCollection();
-                var arr1 = stringexps.ToArray();
-                cc.Add(new CodeBracketArrayExpression(new CodeExpressionCollection(arr1)));
+                cc.Add(new CodeBracketArrayExpression(new CodeExpressionCollection(stringexps.ToArray())));
                 foreach (CodeExpression qexp in quoteexps)
                 {
                     cc.Add(qexp);
@@ -2288,8 +2281,7 @@ namespace JScriptCodeDom
                 {
                     return new CodeIdentityExpression(sname.Value);
                 }
-                var cee = new CodeExpressionCollection(new CodeExpression[] { new CodeStringExpression(sname.Value) });
-                return new CodeBracketArrayExpression(cee);
+                return new CodeBracketArrayExpression(new CodeExpressionCollection(new CodeExpression[] { new CodeStringExpression(sname.Value) }));
             }
             var nn = name as CodeNumberExpression;
             if (nn != null)
@@ -3260,8 +3252,7 @@ namespace JScriptCodeDom
             ReadAndCheckToken( CodeTokenType.Question );
             if( SkipBlanksAndPeek(true).Type == CodeTokenType.Dot ) {
                 var qe = new CodeUnaryOperatorExpression("?" , false , leftexp);
-                var exp = ContinueExpression(qe, false);
-                return exp;
+                return ContinueExpression(qe, false);
             }
             var qc = new CodeQuestionExpression() { QuestionExpression = leftexp , TrueExpression = ParseFullExpression( true , false ) };
             this.ReadAndCheckToken(CodeTokenType.Colon);
@@ -3520,8 +3511,7 @@ namespace JScriptCodeDom
 					throw new Exception("Unexpected Statement : " + firststat.GetType().Name);
 				}
 			}
-			CodeToken ct2 = CodeToken.None;
-			ct2 = this.SkipBlanksAndRead(false);
+			CodeToken ct2 = this.SkipBlanksAndRead(false);
 			if (ct2.Type == CodeTokenType.Semicolon)
 			{
 				var forc = new CodeForStatement();

@@ -614,8 +614,7 @@ namespace JScriptCodeDom
                     // block end.
                     if (stringTemplateReadPart && stringTemplateDeepth != 0)
                     {
-                        CodeToken tk = ReadString96_Next();
-                        return tk;
+                        return ReadString96_Next();
                     }
                     p++;
                     return new CodeToken(CodeTokenType.BlockEnd);
@@ -1032,8 +1031,7 @@ namespace JScriptCodeDom
                         CodeTokenType type = PeekToken(false).Type;
                         if (p < l && !char.IsWhiteSpace(s[p]) && (type == CodeTokenType.Identity || type == CodeTokenType.Keyword))
                         {
-                            string s1 = ReadToken(true).Value;
-                            b.Append(s1);
+                            b.Append(ReadToken(true).Value);
                         }
                         return b.ToString();
                     }

@@ -88,8 +88,7 @@ namespace JScriptCodeDom
                 ps.Add(it.InnerExpression is CodeCommaExpression ? new CodeQuoteExpression(it.InnerExpression) : it.InnerExpression);
             }
 
-            CodeFunctionCallExpression exp = new CodeFunctionCallExpression(templateCall, ps);
-            return exp;
+            return new CodeFunctionCallExpression(templateCall, ps);
         }
         public override void WriteCode(CodeWriter writer)
         {

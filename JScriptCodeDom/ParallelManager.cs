@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using System;
 using System.Threading;
 
@@ -149,8 +148,7 @@ internal class ParallelManager
 
             for (var i = 0; i < actions.Count; i++)
             {
-                bool morethread = true;
-                var thread = RunAction(actions[i], morethread);
+                var thread = RunAction(actions[i], true);
                 if (thread != null)
                 {
                     if (threads == null) threads = new List<NewThread>();
@@ -384,15 +382,7 @@ internal class ParallelManager
                     else
                     {
                         wc = 0;
-                        try
-                        {
-                            ac(null);
-                        }
-                        catch (Exception)
-                        {
-                            throw;
-                        }
-
+                        ac(null);
                     }
                 }
             }
