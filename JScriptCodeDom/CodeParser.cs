@@ -1067,9 +1067,10 @@ namespace JScriptCodeDom
             }
         }
 
-        // CodeReader.ReadToken will only recognize a literal as the start of a division ( after value)
-        // ReadToken(false) : /a/.test('xxx')  ->  '/' , 'a' '/' ' ' , '.' , 'test' , '(' , "'" , 'xxx'  , "'" , ')'
-        // ReadToken(true)  : /a/.test('xxx')  ->   '/a/', '.' , 'test' , '(' , "'" , 'xxx' , "'" , ')'
+        // CodeReader.ReadToken(true) reads "/" as division, because a value came before it; only
+        // ReadToken(false) reads a regular expression literal.
+        // ReadToken(true)  : /a/.test('xxx')  ->  '/' , 'a' '/' ' ' , '.' , 'test' , '(' , "'" , 'xxx'  , "'" , ')'
+        // ReadToken(false) : /a/.test('xxx')  ->   '/a/', '.' , 'test' , '(' , "'" , 'xxx' , "'" , ')'
 
         /// <summary>
         /// Tells whether line breaks and comments, one of them holding a line break, come before a
